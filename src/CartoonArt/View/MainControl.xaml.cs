@@ -321,20 +321,20 @@ namespace CartoonArt.View
             dlg.FilterIndex = 1;
             if (dlg.ShowDialog() == true)
             {
-                // The extension check is case-sensitive, and any other extension saves nothing.
-                if (Path.GetExtension(dlg.FileName) == ".png")
+                // The extension check ignores case, and any other extension saves nothing.
+                if (Path.GetExtension(dlg.FileName).ToLowerInvariant() == ".png")
                 {
                     SaveToFile_png(dlg.FileName);
                 }
-                else if (Path.GetExtension(dlg.FileName) == ".jpg")
+                else if (Path.GetExtension(dlg.FileName).ToLowerInvariant() == ".jpg")
                 {
                     SaveToFile_jpg(dlg.FileName);
                 }
-                else if (Path.GetExtension(dlg.FileName) == ".jpeg")
+                else if (Path.GetExtension(dlg.FileName).ToLowerInvariant() == ".jpeg")
                 {
                     SaveToFile_jpg(dlg.FileName);
                 }
-                else if (Path.GetExtension(dlg.FileName) == ".bmp")
+                else if (Path.GetExtension(dlg.FileName).ToLowerInvariant() == ".bmp")
                 {
                     SaveToFile_bmp(dlg.FileName);
                 }
@@ -697,6 +697,7 @@ namespace CartoonArt.View
             this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
             this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
             this.NewProgressBar_Vide.Visibility = Visibility.Hidden;           
+            mainWindow.SetProgressBarVisibility(visibility, message, showRegWindow);
         }
         public void CheckForRegistration()
         {
@@ -871,8 +872,8 @@ namespace CartoonArt.View
                 Button_Open_Image.Visibility = Visibility.Hidden;
                 fileName_origin = dialog.FileName;
                 var fileName = dialog.FileName;
-                // Only the progress widgets are hidden here. The message and showRegWindow
-                // arguments are not read by SetProgressBarVisibility.
+                // The progress widgets are hidden here; the window shows its status and, for a
+                // copy that is not registered, the registration popup.
                 this.SetProgressBarVisibility(Visibility.Visible,null,true);
                 Task.Factory.StartNew(() =>
             {
@@ -1066,17 +1067,17 @@ namespace CartoonArt.View
         }
 
         /// <summary>
-        /// maxWidth and maxHeight are not read. The thumbnail keeps the source's own width and
-        /// height.
+        /// The picture scaled to fit within maxWidth x maxHeight, keeping its aspect ratio.
         /// </summary>
         public static System.Drawing.Image ResizeImage(int maxWidth, int maxHeight, System.Drawing.Image Image)
         {
            
 
-                int originalWidth = Image.Width;
-                int originalHeight = Image.Height;
+                double ratio = Math.Min((double)maxWidth / Image.Width, (double)maxHeight / Image.Height);
+                int newWidth = (int)Math.Round(Image.Width * ratio);
+                int newHeight = (int)Math.Round(Image.Height * ratio);
 
-                return Image.GetThumbnailImage(originalWidth,originalHeight,null,IntPtr.Zero);
+                return Image.GetThumbnailImage(newWidth,newHeight,null,IntPtr.Zero);
               
         }
         /// <summary>
@@ -1123,11 +1124,10 @@ namespace CartoonArt.View
                 this.drawingCanvas.DeleteAll();
                 this.drawingCanvas.SetBackground(this.lastOpened);
                 SetProgressBarVisibility(Visibility.Visible, null, false);
-                // Runs effect 308 on the opened image. lastApply is reset only after the call
-                // returns, while the effect itself is still running on a background task.
+                // Runs effect 308 on the opened image: lastApply is reset before ApplyEffect copies it.
+                lastApply = lastOpened;
                 this.ApplyEffect(308, null);
                 MemoryManage.minimizeMemory();
-                lastApply = lastOpened;
             }
         }
 
