@@ -74,8 +74,8 @@ namespace CartoonArt.View
             // Each ToggleButton's Tag string must match a ToolType member name exactly, or
             // Enum.Parse throws.
             this.drawingCanvas.Tool = (Cartoonizer.ToolsLib.ToolType)Enum.Parse(typeof(Cartoonizer.ToolsLib.ToolType), ((ToggleButton)sender).Tag.ToString());
-            // The crop callback is set again on every tool click and cleared after one crop in
-            // CroppedImageCompleted.
+            // The crop callback is set again on every tool click and stays set, so every crop
+            // keeps the original beneath the canvas in step.
             this.drawingCanvas.CroppedImageCompleted = this.CroppedImageCompleted;
         }
         public void CroppedImageCompleted(System.Drawing.Rectangle rect)
@@ -98,7 +98,7 @@ namespace CartoonArt.View
                 // zoomControl_ValueChanged.
                 this.drawingCanvasOrig.Width = this.drawingCanvas.Width * this.drawingCanvas.ActualScale;
                 this.drawingCanvasOrig.Height = this.drawingCanvas.Height * this.drawingCanvas.ActualScale;
-                this.drawingCanvas.CroppedImageCompleted = null;
+                _origResized = cropped;
             }
         }
         private void zoomControl_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
