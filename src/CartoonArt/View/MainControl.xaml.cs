@@ -86,6 +86,7 @@ namespace CartoonArt.View
                 // rect is in _origResized pixel coordinates. Clone throws if rect falls outside
                 // the bitmap.
                 var cropped = orig.Clone(rect, orig.PixelFormat);
+                orig.Dispose();
                 _origImageFilePath = CartoonizeHelper._EffectDirectory + @"tempfiles\" + System.IO.Path.GetRandomFileName() + System.DateTime.Now.ToString("ddMM_hhmmss") + ".png";
                 cropped.Save(_origImageFilePath, System.Drawing.Imaging.ImageFormat.Png);
                 System.Windows.Media.Imaging.BitmapImage OrigImgSource = new System.Windows.Media.Imaging.BitmapImage();
@@ -98,6 +99,7 @@ namespace CartoonArt.View
                 // zoomControl_ValueChanged.
                 this.drawingCanvasOrig.Width = this.drawingCanvas.Width * this.drawingCanvas.ActualScale;
                 this.drawingCanvasOrig.Height = this.drawingCanvas.Height * this.drawingCanvas.ActualScale;
+                _origResized.Dispose();
                 _origResized = cropped;
             }
         }
@@ -319,6 +321,12 @@ namespace CartoonArt.View
             sb.Append("BMP Files (*.bmp)|*.bmp");
             dlg.Filter = sb.ToString();
             dlg.FilterIndex = 1;
+            // The result exists only once an effect has run on the opened photo.
+            if (!File.Exists(MainFolder + "//final_PC_saved.png"))
+            {
+                MessageBox.Show("Please apply an effect before saving.");
+                return;
+            }
             if (dlg.ShowDialog() == true)
             {
                 // The extension check ignores case, and any other extension saves nothing.
@@ -395,6 +403,9 @@ namespace CartoonArt.View
         //Save the Display Image to file
         private void btnSVG_Click(object sender, RoutedEventArgs e)
         {
+            // Nothing to export before a photo has been opened: the canvas is empty.
+            if (this.lastOpened == null)
+                return;
             var dlg = new SaveFileDialog();
             var sb = new StringBuilder();            
             sb.Append("SVG Files (*.svg)|*.svg");
@@ -408,9 +419,9 @@ namespace CartoonArt.View
                 if (Secure.Instance.IsRegistered != ApplicationStat.Registered)
                 {
                     var temp = this.drawingCanvas.ExportToImage();
-                    var tempS = Path.GetTempFileName();
-                    // Path.GetTempFileName returns a ".tmp" name. Replacing the last three
-                    // characters gives ".svg", but the contents are PNG-encoded.
+                    var tempS = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                    // The random name has a three-character extension. Replacing it gives
+                    // ".svg", but the contents are PNG-encoded.
                     tempS = tempS.Substring(0, tempS.Length - 3) + "svg";
                     temp.Save(tempS, System.Drawing.Imaging.ImageFormat.Png);
                     temp.Dispose();
@@ -439,10 +450,10 @@ namespace CartoonArt.View
         private void SaveToFileSVG(string fileName)
         {
             // Copies the SVG that the effect step writes into MainFolder. It must exist before
-            // this is called.
+            // this is called. An existing file is overwritten, as the save dialog has asked.
             var tempSvg = Path.Combine(MainFolder + "//final_PC_saved.svg");
             
-             File.Copy(tempSvg, fileName);
+             File.Copy(tempSvg, fileName, true);
                 
         }
         private static ImageCodecInfo GetEncoderInfo(string mimeType)
@@ -578,7 +589,8 @@ namespace CartoonArt.View
             }
               
             // Polls about every 700 ms until Completed becomes true. Completed is set on the UI
-            // thread only after the result has been shown and the callback has run.
+            // thread only after the result has been shown and the callback has run, or once a
+            // failed effect has been reported.
             Task.Factory.StartNew(() => { while (!this.Completed) { this.UpdatePercentage(); Thread.Sleep(700); } });            
             Task.Factory.StartNew(() =>
             {
@@ -610,6 +622,8 @@ namespace CartoonArt.View
                     // Resizes the source to the effect result's size so that crop rectangles taken
                     // on the canvas line up with this copy.
                     _origResized = new System.Drawing.Bitmap(temporal, new Size(returnImage.Width, returnImage.Height));
+                    returnImage.Dispose();
+                    temporal.Dispose();
                     _origImageFilePath = CartoonizeHelper._EffectDirectory + @"tempfiles\" + System.IO.Path.GetRandomFileName() + System.DateTime.Now.ToString("ddMM_hhmmss") + ".png";
                     _origResized.Save(_origImageFilePath, System.Drawing.Imaging.ImageFormat.Png);
                     System.Windows.Media.Imaging.BitmapImage OrigImgSource = new System.Windows.Media.Imaging.BitmapImage();
@@ -682,7 +696,16 @@ namespace CartoonArt.View
                         Completed = true;
 
                         }));
-            });
+            }).ContinueWith(t => this.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                // The effect failed: say why, give the buttons back and stop the polling.
+                this.SetProgressBarVisibility(Visibility.Hidden, null, false);
+                MessageBox.Show("The effect could not be applied." + Environment.NewLine + t.Exception.InnerException.Message);
+                this.ApplyEffectButton.Visibility = Visibility.Visible;
+                this.Button_Undo.Visibility = System.Windows.Visibility.Visible;
+                this.Button_Open_Image.Visibility = Visibility.Visible;
+                Completed = true;
+            })), TaskContinuationOptions.OnlyOnFaulted);
         }
         private void SetProgressBarVisibility(Visibility visibility, string message,bool showRegWindow)
         {
@@ -865,6 +888,10 @@ namespace CartoonArt.View
             if (dialog.ShowDialog() == true)
             {
                 Directory.CreateDirectory(MainFolder);
+                // A new photo has no result and no original beneath the canvas yet.
+                File.Delete(MainFolder + "//final_PC_saved.png");
+                _origResized = null;
+                _origImageFilePath = null;
                 // Each opened image gets a fresh random folder under MainFolder for its temporary
                 // files.
                 CartoonizeHelper._EffectDirectory = MainFolder + "\\" + Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + "\\";
@@ -927,6 +954,9 @@ namespace CartoonArt.View
                              string tempfileName2_new = tempfileName_canvas;
                              Dispatcher.BeginInvoke(new Action(() =>
                              {
+                                 // Set on the UI thread as the picture appears, so an effect clicked
+                                 // from now on runs on this photo.
+                                 lastOpened = lastApply = tempfileName;
                                  this.drawingCanvas.DeleteAll();
                                  this.drawingCanvas.SetBackground(tempfileName_canvas);
                                  MemoryManage.minimizeMemory();
@@ -954,6 +984,7 @@ namespace CartoonArt.View
                                  bmp11.Dispose();
                                  Dispatcher.BeginInvoke(new Action(() =>
                                  {
+                                     lastOpened = lastApply = tempfileName;
                                      this.drawingCanvas.DeleteAll();
                                      this.drawingCanvas.SetBackground(fileName);
                                      MemoryManage.minimizeMemory();
@@ -994,6 +1025,7 @@ namespace CartoonArt.View
                                  string tempfileName2_new = tempfileName_canvas;
                                  Dispatcher.BeginInvoke(new Action(() =>
                                  {
+                                     lastOpened = lastApply = tempfileName;
                                      this.drawingCanvas.DeleteAll();
                                      this.drawingCanvas.SetBackground(tempfileName_canvas);
                                      MemoryManage.minimizeMemory();
@@ -1020,6 +1052,7 @@ namespace CartoonArt.View
                                      bmp11.Dispose();
                                      Dispatcher.BeginInvoke(new Action(() =>
                                      {
+                                         lastOpened = lastApply = tempfileName;
                                          this.drawingCanvas.DeleteAll();
                                          this.drawingCanvas.SetBackground(fileName);
                                          MemoryManage.minimizeMemory();
@@ -1039,11 +1072,6 @@ namespace CartoonArt.View
                  }
                 
                 MemoryManage.minimizeMemory();
-                // These assignments run on the background task, so they can land after the canvas
-                // has already been updated by the queued dispatcher actions.
-                fileName = tempfileName;
-                lastOpened = fileName;
-                lastApply = fileName;
 
                 string tempfileName2_new1 = MainExecutablesPath1 + "imagemagick_new_size.png";
                 // Keeps a copy of the processing-size image in MainFolder next to the
@@ -1191,6 +1219,8 @@ namespace CartoonArt.View
 
         private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
+            if (this.lastOpened == null)
+                return;
 
             var dlg = new PrintDialog();
             if (dlg.ShowDialog() == true)
@@ -1212,6 +1242,8 @@ namespace CartoonArt.View
 
         private void btnShare_Click(object sender, RoutedEventArgs e)
         {
+            if (this.lastOpened == null)
+                return;
             if (!this.fbLogin.IsLoggedIn)
             {
                 this.fbLogin.ShowDialog();
@@ -1224,10 +1256,11 @@ namespace CartoonArt.View
                 bg.RunWorkerCompleted += this.worker_RunWorkerCompleted;
                 this.SetProgressBarVisibility(Visibility.Visible, null, false);
                 System.Drawing.Image temp = this.drawingCanvas.ExportToImage();
-                tempSForUpload = Path.GetTempFileName();
-                // Replaces the ".tmp" extension with ".png" to match the encoding.
+                tempSForUpload = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+                // Replaces the random extension with ".png" to match the encoding.
                 tempSForUpload = tempSForUpload.Substring(0, tempSForUpload.Length - 3) + "png";
                 temp.Save(tempSForUpload, System.Drawing.Imaging.ImageFormat.Png);
+                temp.Dispose();
                 bg.RunWorkerAsync();
             }
         }
@@ -1237,6 +1270,8 @@ namespace CartoonArt.View
             // DoWork always sets Result to a bool, including on exceptions, so this cast holds.
             bool res = (bool)e.Result;
             SetProgressBarVisibility(Visibility.Hidden, null, true);
+            if (!res)
+                MessageBox.Show("The photo could not be shared on Facebook.");
         }
 
         private void worker_DoWork(object sender, DoWorkEventArgs e)
@@ -1258,12 +1293,13 @@ namespace CartoonArt.View
             try
             {
                 Facebook.FacebookClient fb = new Facebook.FacebookClient(AccessToken);
-                System.IO.FileStream fs = System.IO.File.OpenRead(ImagePath);
-
-                var result = fb.Post("/me/photos", new { message = Status,
-                    Source = new Facebook.FacebookMediaStream { ContentType = "image/png", FileName = System.IO.Path.GetFileName(ImagePath) }.SetValue(fs)
-                
-                });
+                using (System.IO.FileStream fs = System.IO.File.OpenRead(ImagePath))
+                {
+                    var result = fb.Post("/me/photos", new { message = Status,
+                        Source = new Facebook.FacebookMediaStream { ContentType = "image/png", FileName = System.IO.Path.GetFileName(ImagePath) }.SetValue(fs)
+                    
+                    });
+                }
                 return true;
             }
             catch
@@ -1292,9 +1328,10 @@ namespace CartoonArt.View
             var temp = this.drawingCanvas.ExportToImage();
             try
             {
-                var tempS = Path.GetTempFileName();
+                var tempS = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
                 tempS = tempS.Substring(0, tempS.Length - 3) + "png";
                 temp.Save(tempS, System.Drawing.Imaging.ImageFormat.Png);
+                temp.Dispose();
                 this.lastApply = tempS;
                 this.drawingCanvas.DeleteAll();
                 this.drawingCanvas.SetBackground(lastApply);
@@ -1345,9 +1382,10 @@ namespace CartoonArt.View
                 this.progressbartext.Visibility = Visibility.Hidden;
                 this.progressbartext.Visibility = Visibility.Hidden;
                 var temp = this.drawingCanvas.ExportToImage();
-                var tempS = Path.GetTempFileName();
+                var tempS = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
                 tempS = tempS.Substring(0, tempS.Length - 3) + "png";
                 temp.Save(tempS, System.Drawing.Imaging.ImageFormat.Png);
+                temp.Dispose();
                 this.lastApply = tempS;
                 this.drawingCanvas.DeleteAll();
                 this.drawingCanvas.SetBackground(lastApply);
