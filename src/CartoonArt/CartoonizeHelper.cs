@@ -57,7 +57,7 @@ namespace CartoonArt
         private static string EffectArguments(int effectId, Size size, int factor, string origImagePath)
         {
             int frame = Math.Max(size.Width, size.Height) / 35;
-            if (effectId >= 1 && effectId <= 34)
+            if (effectId >= 1 && effectId <= MainControl.nombre_effects)
             {
                 // Simplified colours times dark outlines; each id its own colour levels, smoothing, line weight and tone.
                 int levels = 3 + (effectId - 1) % 6;
@@ -75,7 +75,7 @@ namespace CartoonArt
                 return i % 2 == 0 ? string.Format(" -bordercolor {0} -border {1}", FrameColours[i], width)
                     : string.Format(" -mattecolor {0} -frame {1}x{1}+{2}+{2}", FrameColours[i], width, width / 3);
             }
-            if (effectId >= 406 && effectId <= 414)
+            if (effectId >= 406 && effectId <= MainControl.nombre_mask)
             {
                 // Blurred noise, seeded by the id and gathered towards the centre, cut into splatter shapes
                 // through which the picture shows on white.
