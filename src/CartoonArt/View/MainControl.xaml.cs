@@ -287,7 +287,7 @@ namespace CartoonArt.View
                 this.toolboxResize.Items.Add(btn);
             }
         }
-        // Each button wil call this method to action based on tag value
+        // Each button will call this method to action based on tag value
         private void button_Click(object sender, RoutedEventArgs e)
         {
             var button = sender as Button;
@@ -602,13 +602,13 @@ namespace CartoonArt.View
                 {
                     int factor = (sliderIValue * 100) / 255;
 
-                    CartoonizeHelper.CartoonizeImage(MainExecutablesPath, tempS, effectId, GetImageMagicExecutablePath(), factor, _origImageFilePath);
+                    CartoonizeHelper.CartoonizeImage(MainExecutablesPath, tempS, effectId, GetImageMagickExecutablePath(), factor, _origImageFilePath);
                     
                 }
 
                 else
                 {
-                    CartoonizeHelper.CartoonizeImage(MainExecutablesPath, tempS, effectId, GetImageMagicExecutablePath(), 50, "");
+                    CartoonizeHelper.CartoonizeImage(MainExecutablesPath, tempS, effectId, GetImageMagickExecutablePath(), 50, "");
                 }
 
                 // The two BeginInvoke calls are queued in order, so the canvas and overlay are
@@ -736,7 +736,7 @@ namespace CartoonArt.View
             {
                 // Get Path 
                 string gmicExecPath = GetGmicExecutablePath();             
-                string convertExecPath = GetImageMagicExecutablePath();
+                string convertExecPath = GetImageMagickExecutablePath();
                 // Executables are copied into a random subfolder of MainFolder once per process.
                 // IS_INITIALIZED prevents a second copy.
                 MainExecutablesPath = Path.Combine(MainFolder, Path.GetFileNameWithoutExtension(Path.GetRandomFileName()));
@@ -766,7 +766,7 @@ namespace CartoonArt.View
             return Path.Combine(programFolder, "C32");
            
         }
-        private static string GetImageMagicExecutablePath()
+        private static string GetImageMagickExecutablePath()
         {
             var programFolder = Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(MainControl)).Location);
             return Path.Combine(programFolder, "IM");
@@ -871,7 +871,7 @@ namespace CartoonArt.View
 
         public static string fileName_origin;
         /// <summary>
-        /// Shows the Opne Dialog and loads an Image
+        /// Shows the Open Dialog and loads an Image
         /// </summary>
         internal void ShowOpenDialog()
         {
