@@ -432,7 +432,6 @@ namespace CartoonArt.View
                     this.Button_Undo.Visibility = System.Windows.Visibility.Hidden;
                     this.SetProgressBarVisibility(Visibility.Visible, "Done", false);
                     this.progressbartext.Visibility = System.Windows.Visibility.Hidden;
-                    this.progressbartext.Visibility = System.Windows.Visibility.Hidden;
                     // In this branch the canvas is flattened and effect -1 is run again. The SVG
                     // copy happens only in the completion callback, after the effect has written
                     // its output.
@@ -567,7 +566,6 @@ namespace CartoonArt.View
             this.ApplyEffectButton.Visibility = System.Windows.Visibility.Hidden;
             this.Button_Undo.Visibility = System.Windows.Visibility.Hidden;            
             this.progressbartext.Visibility = System.Windows.Visibility.Visible;
-            this.progressbartext.Visibility = System.Windows.Visibility.Visible;
             this.WaitingImage.Visibility = System.Windows.Visibility.Visible;
                 this.NewProgressBar_Vide.Visibility = System.Windows.Visibility.Visible;
                 this.NewProgressBar_Plein.Visibility = System.Windows.Visibility.Visible;
@@ -645,15 +643,12 @@ namespace CartoonArt.View
                                 this.SetProgressBarVisibility(Visibility.Hidden, "Converted Successfully", true);
                                 this.progressbartext.Visibility = Visibility.Hidden;
                                 this.WaitingImage.Visibility = Visibility.Hidden;
-                                this.progressbartext.Visibility = Visibility.Hidden;
-                                this.progressbartext_Update.Visibility = Visibility.Hidden;
                                 this.progressbartext_Update.Visibility = Visibility.Hidden;
                                 this.ApplyEffectButton.Visibility = Visibility.Visible;
                                 this.Button_Undo.Visibility = System.Windows.Visibility.Visible;
                                 MainWindow mainWindow = this.FindAncestor<System.Windows.Window>() as MainWindow;
                                 mainWindow.SetProgressBarVisibility(Visibility.Visible, "Done", false);
 
-                                this.progressbartext.Visibility = Visibility.Hidden;
                                 this.progressbartext.Visibility = Visibility.Hidden;
                                 this.Menu.Visibility = Visibility.Visible;
                                 this.btnSave.Visibility = System.Windows.Visibility.Visible;
@@ -662,8 +657,6 @@ namespace CartoonArt.View
                                 this.NewProgressBar_Vide.Visibility = Visibility.Hidden;
                                 this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
                                 
-                                this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
-                                this.NewProgressBar_Vide.Visibility = Visibility.Hidden;
                                 
 
                             }
@@ -671,8 +664,6 @@ namespace CartoonArt.View
                             {                                
                                 this.progressbartext.Visibility = Visibility.Hidden;
                                 this.WaitingImage.Visibility = Visibility.Hidden;
-                                this.progressbartext.Visibility = Visibility.Hidden;
-                                this.progressbartext_Update.Visibility = Visibility.Hidden;
                                 this.progressbartext_Update.Visibility = Visibility.Hidden;
                                 this.SetProgressBarVisibility(Visibility.Hidden, "Converted successfully!\r\n \r\nYou are using a Trial version, please note that this Trial version will add \r\na watermark to the cartoonized photo.", true);
                                 this.ApplyEffectButton.Visibility = Visibility.Visible;
@@ -683,8 +674,6 @@ namespace CartoonArt.View
                                 this.Button_Open_Image.Visibility = Visibility.Visible;
                                 this.NewProgressBar_Vide.Visibility = Visibility.Hidden;
                                 this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
-                                this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
-                                this.NewProgressBar_Vide.Visibility = Visibility.Hidden;
                             }
                         
                             if(a!=null)
@@ -712,14 +701,10 @@ namespace CartoonArt.View
           
             MainWindow mainWindow = this.FindAncestor<System.Windows.Window>() as MainWindow;
             this.progressbartext.Visibility = Visibility.Hidden;
-            this.progressbartext.Visibility = Visibility.Hidden;
-            this.progressbartext_Update.Visibility = Visibility.Hidden;
             this.progressbartext_Update.Visibility = Visibility.Hidden;
             this.WaitingImage.Visibility = Visibility.Hidden;
             this.NewProgressBar_Vide.Visibility = Visibility.Hidden;
             this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
-            this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
-            this.NewProgressBar_Vide.Visibility = Visibility.Hidden;           
             mainWindow.SetProgressBarVisibility(visibility, message, showRegWindow);
         }
         public void CheckForRegistration()
@@ -1174,15 +1159,11 @@ namespace CartoonArt.View
                 // is made visible again.
                 SetProgressBarVisibility(Visibility.Hidden, null, false);
                 this.progressbartext.Visibility = Visibility.Visible;
-                this.progressbartext.Visibility = Visibility.Visible;
-                this.progressbartext_Update.Visibility = Visibility.Hidden;
                 this.progressbartext_Update.Visibility = Visibility.Hidden;
                 this.WaitingImage.Visibility = Visibility.Hidden;
                 this.NewProgressBar_Vide.Visibility = Visibility.Hidden;
                 this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
                 
-                this.NewProgressBar_Plein.Visibility = Visibility.Hidden;
-                this.NewProgressBar_Vide.Visibility = Visibility.Hidden;
             }
         }
 
@@ -1322,7 +1303,6 @@ namespace CartoonArt.View
             }
             this.SetProgressBarVisibility(Visibility.Visible,"Done",false);
             this.progressbartext.Visibility = Visibility.Hidden;
-            this.progressbartext.Visibility = Visibility.Hidden;
             // The canvas, including any edits, is flattened into a PNG that becomes the new
             // lastApply before effect 306 runs on it.
             var temp = this.drawingCanvas.ExportToImage();
@@ -1379,7 +1359,6 @@ namespace CartoonArt.View
         {
 
             SetProgressBarVisibility(Visibility.Visible, "Done", false);
-                this.progressbartext.Visibility = Visibility.Hidden;
                 this.progressbartext.Visibility = Visibility.Hidden;
                 var temp = this.drawingCanvas.ExportToImage();
                 var tempS = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
