@@ -145,19 +145,16 @@ namespace CartoonArt.View
                 return;
 
             var style = (Style)this.FindResource("EffectsButtonSkin");
-            var listResources = new List<string>();
-            var listResources1 = new List<string>();
-            var listResources2 = new List<string>();
-            var listResources3 = new List<string>();
-            var listResources4 = new List<string>();
-            var listResources5 = new List<string>();
-            var listResources6 = new List<string>();
+            var frameResources = new List<string>();
+            var splatterResources = new List<string>();
+            var variousFrameResources = new List<string>();
+            var effectResources = new List<string>();
 
             for (int i = 1; i <= nombre_effects; i++)
             {
-                listResources6.Add("effects/effet" + i + ".jpg");
+                effectResources.Add("effects/effet" + i + ".jpg");
             }
-            foreach (var item in listResources6)
+            foreach (var item in effectResources)
             {
                 // Turns a resource path into its number tag. For example, "effects/effet12.jpg" is
                 // cut at '.' to "effects/effet12", and the first 13 characters "effects/effet" are
@@ -187,13 +184,12 @@ namespace CartoonArt.View
                 this.toolboxEffects.Items.Add(btn);             
             }
             //Splatters
-            listResources4 = new List<string>();
             // Splatter buttons get tags 406 through nombre_mask (414).
             for (int i = 406; i <= nombre_mask; i++)
             {
-                listResources4.Add("effects/effet" + i + ".jpg");
+                splatterResources.Add("effects/effet" + i + ".jpg");
             }
-            foreach (var item in listResources4)
+            foreach (var item in splatterResources)
             {
                 var name = item.Substring(0, item.IndexOf('.'));
                 name = name.Substring(13);
@@ -219,13 +215,12 @@ namespace CartoonArt.View
                 this.toolboxSplatters.Items.Add(btn);
             }
             //Frames
-            listResources2 = new List<string>();
             // Frame buttons get tags 201 through 213.
             for (int i = 201; i <= 213; i++)
             {
-                listResources2.Add("effects/effet" + i + ".jpg");
+                frameResources.Add("effects/effet" + i + ".jpg");
             }
-            foreach (var item in listResources2)
+            foreach (var item in frameResources)
             {
                 var name = item.Substring(0, item.IndexOf('.'));
                 name = name.Substring(13);
@@ -252,14 +247,13 @@ namespace CartoonArt.View
             }
             
             //Various Frames
-            listResources5 = new List<string>();
             // These entries are PNG, not JPG, and their buttons go into the Resize toolbox.
-            listResources5.Add("effects/effet300.png");
-            listResources5.Add("effects/effet301.png");
-            listResources5.Add("effects/effet302.png");
-            listResources5.Add("effects/effet303.png");
+            variousFrameResources.Add("effects/effet300.png");
+            variousFrameResources.Add("effects/effet301.png");
+            variousFrameResources.Add("effects/effet302.png");
+            variousFrameResources.Add("effects/effet303.png");
 
-            foreach (var item in listResources5)
+            foreach (var item in variousFrameResources)
             {
                 var name = item.Substring(0, item.IndexOf('.'));
                 name = name.Substring(13);
