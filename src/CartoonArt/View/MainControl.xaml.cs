@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
@@ -25,7 +24,7 @@ namespace CartoonArt.View
     /// <summary>
     /// Interaction logic for MainControl.xaml
     /// </summary>
-    public partial class MainControl :UserControl,IComponentConnector
+    public partial class MainControl :UserControl
     {
         /// <summary>
         /// The HD Conversion Value Constant
@@ -298,7 +297,7 @@ namespace CartoonArt.View
                 }
                 else
                 {
-                    ApplyEffect((int)button.Tag, null);
+                    ApplyEffect(tagValue, null);
                     progressbartext.Visibility = System.Windows.Visibility.Visible;
                 }
                     
@@ -481,7 +480,6 @@ namespace CartoonArt.View
                     int sum = (count * 100) / (val);
                     
                     var PPath = Path.Combine(CartoonizeHelper.path, @"file.txt");
-                    var BPath = Path.Combine(CartoonizeHelper.path, @"exist.jpg");
                                         
                     if (!File.Exists(PPath))
                     {
@@ -566,14 +564,8 @@ namespace CartoonArt.View
                 
                 this.progressbartext.Text = "\r\n Loading...\r\n" + " Please wait..\r\n";
             this.Completed = false;            
-            // The name already ends in ".png". The next line swaps the last three characters for
-            // the same extension.
             string tempS = CartoonizeHelper._EffectDirectory + @"tempfiles\" + System.IO.Path.GetRandomFileName() + System.DateTime.Now.ToString("ddMM_hhmmss") + ".png";
-            tempS = tempS.Substring(0, tempS.Length - 3) + "png";
-            if (File.Exists(tempS))
-            {
-            }
-            else
+            if (!File.Exists(tempS))
             {                
                 // The effect runs on a copy of the last applied image, so lastApply must name an
                 // existing file at this point.
@@ -714,7 +706,6 @@ namespace CartoonArt.View
             if (!IS_INITIALIZED)
             {
                 // Get Path 
-                string gmicExecPath = GetGmicExecutablePath();             
                 string convertExecPath = GetImageMagickExecutablePath();
                 // Executables are copied into a random subfolder of MainFolder once per process.
                 // IS_INITIALIZED prevents a second copy.
@@ -896,7 +887,6 @@ namespace CartoonArt.View
                  string tempfileName = CartoonizeHelper._EffectDirectory+@"tempfiles\"+Path.GetRandomFileName()+ DateTime.Now.ToString("ddMM_hhmmss") + ".png";
                  string tempfileName_canvas = CartoonizeHelper._EffectDirectory + @"tempfiles\"+"canvas.png";
                  string tempfileName2 = MainExecutablesPath1 + "imagemagick_original_size.png";
-                 string tempfileName2_original = MainExecutablesPath1 + "imagemagick_original_original_size.png";
                  int width = 0;
                  int height = 0;
                  using (System.Drawing.Image ImageToResize = System.Drawing.Image.FromFile(fileName))
@@ -930,7 +920,6 @@ namespace CartoonArt.View
                              var bmp12 = new System.Drawing.Bitmap(ImageToResize, new System.Drawing.Size(1500, intresult));
                              bmp12.Save(tempfileName_canvas, System.Drawing.Imaging.ImageFormat.Png);
                              bmp12.Dispose();
-                             string tempfileName2_new = tempfileName_canvas;
                              Dispatcher.BeginInvoke(new Action(() =>
                              {
                                  // Set on the UI thread as the picture appears, so an effect clicked
@@ -940,7 +929,7 @@ namespace CartoonArt.View
                                  this.drawingCanvas.SetBackground(tempfileName_canvas);
                                  MemoryManage.minimizeMemory();
                                  SetProgressBarVisibility(Visibility.Collapsed, null, false);
-                                 string lueffect1 = ReadDefaultEffect();
+                                 ReadDefaultEffect();
                                  this.Menu.Visibility = Visibility.Visible;
                                  this.btnSave.Visibility = System.Windows.Visibility.Visible;
                                  MemoryManage.minimizeMemory();
@@ -968,7 +957,7 @@ namespace CartoonArt.View
                                      this.drawingCanvas.SetBackground(fileName);
                                      MemoryManage.minimizeMemory();
                                      SetProgressBarVisibility(Visibility.Collapsed, null, false);
-                                     string lueffect1 = ReadDefaultEffect();
+                                     ReadDefaultEffect();
                                      this.Menu.Visibility = Visibility.Visible;
                                      this.btnSave.Visibility = System.Windows.Visibility.Visible;
                                      MemoryManage.minimizeMemory();
@@ -1001,7 +990,6 @@ namespace CartoonArt.View
                                  var bmp11 = new System.Drawing.Bitmap(ImageToResize, new System.Drawing.Size(intresult, 1500));
                                  bmp11.Save(tempfileName_canvas, System.Drawing.Imaging.ImageFormat.Png);
                                  bmp11.Dispose();
-                                 string tempfileName2_new = tempfileName_canvas;
                                  Dispatcher.BeginInvoke(new Action(() =>
                                  {
                                      lastOpened = lastApply = tempfileName;
@@ -1009,7 +997,7 @@ namespace CartoonArt.View
                                      this.drawingCanvas.SetBackground(tempfileName_canvas);
                                      MemoryManage.minimizeMemory();
                                      SetProgressBarVisibility(Visibility.Collapsed, null, false);
-                                     string lueffect1 = ReadDefaultEffect();
+                                     ReadDefaultEffect();
                                      this.Menu.Visibility = Visibility.Visible;
                                      this.btnSave.Visibility = System.Windows.Visibility.Visible;
                                      MemoryManage.minimizeMemory();
@@ -1036,7 +1024,7 @@ namespace CartoonArt.View
                                          this.drawingCanvas.SetBackground(fileName);
                                          MemoryManage.minimizeMemory();
                                          SetProgressBarVisibility(Visibility.Collapsed, null, false);
-                                         string lueffect1 = ReadDefaultEffect();
+                                         ReadDefaultEffect();
                                          this.Menu.Visibility = Visibility.Visible;
                                          this.btnSave.Visibility = System.Windows.Visibility.Visible;
                                          MemoryManage.minimizeMemory();
@@ -1092,18 +1080,15 @@ namespace CartoonArt.View
         /// </summary>
         public System.Drawing.Image resizeImage(System.Drawing.Image imgToResize, System.Drawing.Size size)
         {
-            int sourceWidth = size.Width;
-            int sourceHeight = size.Height;
-           
-            int destWidth = (int)(sourceWidth);
-            int destHeight = (int)(sourceHeight);
+            int destWidth = size.Width;
+            int destHeight = size.Height;
             System.Drawing.Bitmap b = new System.Drawing.Bitmap(destWidth, destHeight);
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage((System.Drawing.Image)b);
+            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
             g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
             g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
             g.Dispose();
-            return (System.Drawing.Image)b;
+            return b;
         }
 
         private void StackPanel_MouseLeave(object sender, MouseEventArgs e)
@@ -1270,7 +1255,7 @@ namespace CartoonArt.View
                 Facebook.FacebookClient fb = new Facebook.FacebookClient(AccessToken);
                 using (System.IO.FileStream fs = System.IO.File.OpenRead(ImagePath))
                 {
-                    var result = fb.Post("/me/photos", new { message = Status,
+                    fb.Post("/me/photos", new { message = Status,
                         Source = new Facebook.FacebookMediaStream { ContentType = "image/png", FileName = System.IO.Path.GetFileName(ImagePath) }.SetValue(fs)
                     
                     });
