@@ -718,12 +718,12 @@ namespace CartoonArt.View
                     File.Copy(newPath, newPath.Replace(convertExecPath, MainExecutablesPath), true);
 
                 //copy custom effects for image magick into gmic folder
-                string tt = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\gmic\\";
-                Directory.CreateDirectory(tt);
-                string imfolder = tt + "update316.gmic";
+                string gmicFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "\\gmic\\";
+                Directory.CreateDirectory(gmicFolder);
+                string gmicFile = gmicFolder + "update316.gmic";
                 // update316.gmic is copied into the per-user application data "gmic" folder,
                 // overwriting any existing copy.
-                File.Copy(convertExecPath + "\\update316.gmic", imfolder, true);
+                File.Copy(convertExecPath + "\\update316.gmic", gmicFile, true);
 
                 IS_INITIALIZED = true;
 
