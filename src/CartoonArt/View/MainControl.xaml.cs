@@ -479,11 +479,11 @@ namespace CartoonArt.View
                     // while the result is below 100.
                     int sum = (count * 100) / (val);
                     
-                    var PPath = Path.Combine(CartoonizeHelper.path, @"file.txt");
+                    var progressFilePath = Path.Combine(CartoonizeHelper.path, @"file.txt");
                                         
-                    if (!File.Exists(PPath))
+                    if (!File.Exists(progressFilePath))
                     {
-                        using (FileStream fs = File.Create(PPath))
+                        using (FileStream fs = File.Create(progressFilePath))
                         {
                             Byte[] title = new UTF8Encoding(true).GetBytes("0");
 
@@ -501,15 +501,15 @@ namespace CartoonArt.View
                             // Finds the first missing fileN.txt, with N from 1 to 100, and creates
                             // it, so each tick moves the bar one step. The bar width is g * 3, at
                             // most about 300, which matches the 300-wide background bar.
-                            while (File.Exists(PPath) && (g < 101))
+                            while (File.Exists(progressFilePath) && (g < 101))
                             {
                                 
-                                PPath = Path.Combine(CartoonizeHelper.path, @"file" + g + ".txt");
+                                progressFilePath = Path.Combine(CartoonizeHelper.path, @"file" + g + ".txt");
                                 this.NewProgressBar_Plein.Width = g * 3;
                                 g = g + 1;
                             }
                             //Create new file
-                            using (FileStream fs = File.Create(PPath))
+                            using (FileStream fs = File.Create(progressFilePath))
                             {
                                 Byte[] title = new UTF8Encoding(true).GetBytes("0");
 
