@@ -744,7 +744,6 @@ namespace CartoonArt.View
         }
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            InitializeComponent();
             InitCartoonizer();
             Dispatcher.BeginInvoke(new Action(() =>
             {
