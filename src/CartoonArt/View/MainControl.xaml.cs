@@ -306,6 +306,12 @@ namespace CartoonArt.View
         //Save the Display Image to file
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
+            // The result exists only once an effect has run on the opened photo.
+            if (!File.Exists(MainFolder + "//final_PC_saved.png"))
+            {
+                MessageBox.Show("Please apply an effect before saving.");
+                return;
+            }
             var dlg = new SaveFileDialog();            
             var sb = new StringBuilder();                       
             sb.Append("PNG Files (*.png)|*.png|");
@@ -314,12 +320,6 @@ namespace CartoonArt.View
             sb.Append("BMP Files (*.bmp)|*.bmp");
             dlg.Filter = sb.ToString();
             dlg.FilterIndex = 1;
-            // The result exists only once an effect has run on the opened photo.
-            if (!File.Exists(MainFolder + "//final_PC_saved.png"))
-            {
-                MessageBox.Show("Please apply an effect before saving.");
-                return;
-            }
             if (dlg.ShowDialog() == true)
             {
                 // The extension check ignores case, and any other extension saves nothing.
