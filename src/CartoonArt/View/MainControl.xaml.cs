@@ -323,19 +323,20 @@ namespace CartoonArt.View
             if (dlg.ShowDialog() == true)
             {
                 // The extension check ignores case, and any other extension saves nothing.
-                if (Path.GetExtension(dlg.FileName).ToLowerInvariant() == ".png")
+                var extension = Path.GetExtension(dlg.FileName).ToLowerInvariant();
+                if (extension == ".png")
                 {
                     SaveToFile_png(dlg.FileName);
                 }
-                else if (Path.GetExtension(dlg.FileName).ToLowerInvariant() == ".jpg")
+                else if (extension == ".jpg")
                 {
                     SaveToFile_jpg(dlg.FileName);
                 }
-                else if (Path.GetExtension(dlg.FileName).ToLowerInvariant() == ".jpeg")
+                else if (extension == ".jpeg")
                 {
                     SaveToFile_jpg(dlg.FileName);
                 }
-                else if (Path.GetExtension(dlg.FileName).ToLowerInvariant() == ".bmp")
+                else if (extension == ".bmp")
                 {
                     SaveToFile_bmp(dlg.FileName);
                 }
